@@ -132,7 +132,7 @@ namespace DorsaLix
                 byte[] buffer2 = new byte[buffer1.Length];
                 MemoryStream stream1 = new MemoryStream(buffer1);
                 CryptoStream stream2 = new CryptoStream(stream1, transform1, CryptoStreamMode.Read);
-                stream2.Read(buffer2, 0, buffer2.Length);
+                stream2.ReadAtLeast(buffer2, buffer2.Length, false);
                 stream1.Close();
                 stream2.Close();
                 string text1 = System.Text.Encoding.UTF8.GetString(buffer2, 0, buffer2.Length);
@@ -173,7 +173,7 @@ namespace DorsaLix
                 byte[] buffer2 = new byte[buffer1.Length];
                 MemoryStream stream1 = new MemoryStream(buffer1);
                 CryptoStream stream2 = new CryptoStream(stream1, transform1, CryptoStreamMode.Read);
-                stream2.Read(buffer2, 0, buffer2.Length);
+                stream2.ReadAtLeast(buffer2, buffer2.Length, false);
                 stream1.Close();
                 stream2.Close();
                 string text1 = System.Text.Encoding.UTF8.GetString(buffer2);
