@@ -1,12 +1,13 @@
 using System;
 using System.Diagnostics;
 using System.Text;
+using System.Threading.Tasks;
 
 namespace Tests
 {
     /// <summary>
-    /// Runs a program as its user would: each input is typed once the output shows its prompt,
-    /// and the process is ended once the output shows the last text awaited.
+    /// Runs a program as its user would: each input is typed once the output shows its prompt and
+    /// the program waits, and the process is ended once the output shows the last text awaited.
     /// </summary>
     internal static class CProcessRunner
     {
@@ -23,17 +24,33 @@ namespace Tests
                 try
                 {
                     int from = 0;
+                    int answered = 0;
+                    Task<int> read = null;
                     for (int i = 0; i < steps.Length; i += 2)
                     {
                         int found;
-                        while ((found = output.ToString().IndexOf(steps[i], from, StringComparison.Ordinal)) < 0)
+                        while (true)
                         {
-                            var read = process.StandardOutput.ReadAsync(buffer, 0, buffer.Length);
-                            if (!read.Wait(TimeSpan.FromSeconds(60)) || read.Result == 0)
+                            var text = output.ToString();
+                            // Answers each cursor position request as a terminal does.
+                            for (int requests = text.Split("\u001b[6n").Length - 1; answered < requests; answered++)
                             {
-                                throw new TimeoutException("\"" + steps[i] + "\" never came:\n" + output);
+                                process.StandardInput.Write("\u001b[1;1R");
+                                process.StandardInput.Flush();
+                            }
+                            found = text.IndexOf(steps[i], from, StringComparison.Ordinal);
+                            read = read ?? process.StandardOutput.ReadAsync(buffer, 0, buffer.Length);
+                            // Once the prompt is shown, the input is typed when the program has gone quiet.
+                            if (!read.Wait(found < 0 ? 60000 : 500) || read.Result == 0)
+                            {
+                                if (found < 0)
+                                {
+                                    throw new TimeoutException("\"" + steps[i] + "\" never came:\n" + output);
+                                }
+                                break;
                             }
                             output.Append(buffer, 0, read.Result);
+                            read = null;
                         }
                         from = found + steps[i].Length;
                         if (i + 1 < steps.Length)
@@ -58,6 +75,19 @@ namespace Tests
         {
             var start = new ProcessStartInfo("dotnet");
             start.ArgumentList.Add(System.IO.Path.Combine(AppContext.BaseDirectory, program + ".dll"));
+            return start;
+        }
+
+        /// <summary>
+        /// Starts a program that the tests reference in a terminal of its own, as util-linux
+        /// script gives one, for a program that reads keys.
+        /// </summary>
+        public static ProcessStartInfo Terminal(string program)
+        {
+            var start = new ProcessStartInfo("script");
+            start.ArgumentList.Add("-qfec");
+            start.ArgumentList.Add("dotnet '" + System.IO.Path.Combine(AppContext.BaseDirectory, program + ".dll") + "'");
+            start.ArgumentList.Add("/dev/null");
             return start;
         }
     }
