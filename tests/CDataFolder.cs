@@ -40,15 +40,25 @@ namespace Tests
             return database;
         }
 
+        /// <summary>
+        /// The contact as the collection file holds it now.
+        /// </summary>
         public static BsonDocument Contact(string database, string guid)
         {
-            var contacts = BsonSerializer.Deserialize<BsonArray>(File.ReadAllText(Path.Combine(database, "CContact.json")));
-            return contacts.Select(u => u.AsBsonDocument).Single(u => u["_id"] == guid);
+            return Find(File.ReadAllText(Path.Combine(database, "CContact.json")), guid);
         }
 
+        /// <summary>
+        /// The contact as the test wrote it.
+        /// </summary>
         public static BsonDocument Given(string guid)
         {
-            return BsonSerializer.Deserialize<BsonArray>(CONTACTS).Select(u => u.AsBsonDocument).Single(u => u["_id"] == guid);
+            return Find(CONTACTS, guid);
+        }
+
+        private static BsonDocument Find(string contacts, string guid)
+        {
+            return BsonSerializer.Deserialize<BsonArray>(contacts).Select(u => u.AsBsonDocument).Single(u => u["_id"] == guid);
         }
     }
 }

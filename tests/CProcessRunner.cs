@@ -74,7 +74,7 @@ namespace Tests
         public static ProcessStartInfo Dotnet(string program)
         {
             var start = new ProcessStartInfo("dotnet");
-            start.ArgumentList.Add(System.IO.Path.Combine(AppContext.BaseDirectory, program + ".dll"));
+            start.ArgumentList.Add(Dll(program));
             return start;
         }
 
@@ -86,9 +86,14 @@ namespace Tests
         {
             var start = new ProcessStartInfo("script");
             start.ArgumentList.Add("-qfec");
-            start.ArgumentList.Add("dotnet '" + System.IO.Path.Combine(AppContext.BaseDirectory, program + ".dll") + "'");
+            start.ArgumentList.Add("dotnet '" + Dll(program) + "'");
             start.ArgumentList.Add("/dev/null");
             return start;
+        }
+
+        private static string Dll(string program)
+        {
+            return System.IO.Path.Combine(AppContext.BaseDirectory, program + ".dll");
         }
     }
 }
