@@ -39,17 +39,18 @@ namespace Tests
             Assert.Equal(new[] { "d1", "d2", "d3" }, CDbCmd.ChooseDomain(_manager, companies).Select(u => u.Guid));
             Assert.Equal(3, _output.ToString().Split("Choisissez votre domaine").Length - 1);
             Assert.Contains("3 domaine(s) à traiter.", _output.ToString());
+            Assert.Empty(CDbCmd.ChooseDomain(_manager, new[] { new DorsaLix.CCompany { Guid = "x1" }, new DorsaLix.CCompany { Guid = "x2" } }));
         }
 
         [Fact]
-        public void ChooseServernameRefusesAnUnreachableNameThenTakesLocalhost()
+        public void ChooseServernameRefusesAnUnreachableOrInvalidNameThenTakesLocalhost()
         {
             CWebServices.Start();
-            Console.SetIn(new StringReader("serveur.invalid\n\n"));
+            Console.SetIn(new StringReader("serveur.invalid\nserveur invalide\n\n"));
 
             Assert.Equal("localhost", CDbCmd.ChooseServername());
             Assert.Contains("serveur.invalid", _output.ToString());
-            Assert.Equal(2, _output.ToString().Split("Saisissez le nom").Length - 1);
+            Assert.Equal(3, _output.ToString().Split("Saisissez le nom").Length - 1);
         }
 
         [Fact]

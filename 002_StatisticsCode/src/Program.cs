@@ -63,8 +63,9 @@ namespace StatisticsCode
             var arrayExt = exts.Split(',');
 
             // Extension comparison is exact and case-sensitive, so "Index.HTML" is skipped; a file
-            // with no extension has "" as Extension, which matches no listed entry.
-            var files = dir.GetFiles().Where(q=>arrayExt.Contains(q.Extension)).ToList();
+            // with no extension has "" as Extension, which matches no listed entry. A folder that
+            // cannot be read counts as empty.
+            var files = dir.GetFiles("*", new EnumerationOptions { AttributesToSkip = 0 }).Where(q=>arrayExt.Contains(q.Extension)).ToList();
 
             if (files != null && files.Count > 0)
             {
@@ -86,7 +87,7 @@ namespace StatisticsCode
                 }
             }
 
-            var childDirs = dir.GetDirectories();
+            var childDirs = dir.GetDirectories("*", new EnumerationOptions { AttributesToSkip = 0 });
 
             if (childDirs != null && childDirs.Length > 0)
             {

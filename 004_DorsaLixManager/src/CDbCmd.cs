@@ -29,10 +29,10 @@ namespace DorsaLixManager
                     servername = "localhost";
                 }
 
-                WebRequest webRequest = WebRequest.Create(string.Format("http://{0}:8000/seldarex/SELDAREX_AdminWebSvc/SELDAREX_AdminWebSvc.svc/Json/SELDAREX_GetVersion", servername));
-
                 try
                 {
+                    WebRequest webRequest = WebRequest.Create(string.Format("http://{0}:8000/seldarex/SELDAREX_AdminWebSvc/SELDAREX_AdminWebSvc.svc/Json/SELDAREX_GetVersion", servername));
+
                     // Any successful response counts as reachable. The body is never read.
                     using (WebResponse response = webRequest.GetResponse())
                     {
@@ -42,6 +42,10 @@ namespace DorsaLixManager
                 catch (WebException webEx)
                 {
                     Console.WriteLine(webEx.Message);
+                }
+                catch (UriFormatException uriEx)
+                {
+                    Console.WriteLine(uriEx.Message);
                 }
             }
             return retVal;
@@ -91,8 +95,8 @@ namespace DorsaLixManager
 
         /// <summary>
         /// With a single company, the operator picks one domain by number or types "ALL". With
-        /// several companies, every domain of every company is taken without a prompt. An empty
-        /// result queries and asks again.
+        /// several companies, every domain of every company is taken without a prompt, and none may
+        /// be found. A rejected entry for a single company queries and asks again.
         /// </summary>
         public static DorsaLix.CDomain[] ChooseDomain(CDbManager manager, DorsaLix.CCompany[] companies)
         {
@@ -138,9 +142,9 @@ namespace DorsaLixManager
                     }
                 }
 
-                // Only the multi-company path reaches this point with entries. A rejected
-                // single-company entry leaves the list empty and repeats the loop.
-                if (retVal.Count > 0)
+                // Only the multi-company path reaches this point with entries, and it returns even
+                // with none. A rejected single-company entry leaves the list empty and repeats the loop.
+                if (retVal.Count > 0 || companies.Length != 1)
                 {
                     Console.Write("{0} domaine(s) à traiter.", retVal.Count);
                     return retVal.ToArray();
