@@ -9,6 +9,8 @@ namespace StatisticsCode
         private static int i = 0;
         private static int fileCount = 0;
         private static string exts = ".vb,.cs,.html,.aspx,.css,.js,.cshtml,.htm,.config,.xml,.sql,.shtm,.shtml,.ashx";
+        // Hidden files are counted; a folder that cannot be read is skipped.
+        private static EnumerationOptions options = new EnumerationOptions { AttributesToSkip = 0 };
 
         static void Main(string[] args)
         {
@@ -63,9 +65,8 @@ namespace StatisticsCode
             var arrayExt = exts.Split(',');
 
             // Extension comparison is exact and case-sensitive, so "Index.HTML" is skipped; a file
-            // with no extension has "" as Extension, which matches no listed entry. A folder that
-            // cannot be read counts as empty.
-            var files = dir.GetFiles("*", new EnumerationOptions { AttributesToSkip = 0 }).Where(q=>arrayExt.Contains(q.Extension)).ToList();
+            // with no extension has "" as Extension, which matches no listed entry.
+            var files = dir.GetFiles("*", options).Where(q=>arrayExt.Contains(q.Extension)).ToList();
 
             if (files != null && files.Count > 0)
             {
@@ -87,7 +88,7 @@ namespace StatisticsCode
                 }
             }
 
-            var childDirs = dir.GetDirectories("*", new EnumerationOptions { AttributesToSkip = 0 });
+            var childDirs = dir.GetDirectories("*", options);
 
             if (childDirs != null && childDirs.Length > 0)
             {
