@@ -48,24 +48,24 @@ namespace DorsaLix
         {
             try
             {
-                byte[] buffer1 = ASCIIEncoding.UTF8.GetBytes(_userKey);
+                byte[] userKeyBytes = Encoding.UTF8.GetBytes(_userKey);
                 SHA1CryptoServiceProvider provider = new SHA1CryptoServiceProvider();
-                byte[] buffer2 = provider.ComputeHash(buffer1);
+                byte[] hash = provider.ComputeHash(userKeyBytes);
                 for (int i = 0; i < 8; i++)
                 {
-                    SECRETKEY_DES[i] = buffer2[i];
-                    SECRETKEY_AES[i] = buffer2[i];
+                    SECRETKEY_DES[i] = hash[i];
+                    SECRETKEY_AES[i] = hash[i];
                 }
                 for (int j = 7; j >= 0; j--)
                 {
-                    SECRETIV_DES[7 - j] = buffer2[j];
-                    SECRETIV_AES[7 - j] = buffer2[j];
+                    SECRETIV_DES[7 - j] = hash[j];
+                    SECRETIV_AES[7 - j] = hash[j];
                 }
                 return true;
             }
-            catch (Exception exception1)
+            catch (Exception keyException)
             {
-                SELDAREX_Logger.CLogger.Error(exception1);
+                SELDAREX_Logger.CLogger.Error(keyException);
                 return false;
             }
         }
@@ -78,18 +78,17 @@ namespace DorsaLix
         /// <returns>the string coded</returns>
         public string CryptAes(string text)
         {
-            AesManaged managed1 = new AesManaged();
-            ICryptoTransform transform1 = managed1.CreateEncryptor(this.SECRETKEY_AES, this.SECRETIV_AES);
-            byte[] buffer1 = System.Text.Encoding.UTF8.GetBytes(text.ToCharArray());
-            string text1 = string.Empty;
-            MemoryStream stream1 = new MemoryStream();
-            CryptoStream stream2 = new CryptoStream(stream1, transform1, CryptoStreamMode.Write);
-            stream2.Write(buffer1, 0, buffer1.Length);
-            stream2.FlushFinalBlock();
-            text1 = Convert.ToBase64String(stream1.ToArray());
-            stream1.Close();
-            stream2.Close();
-            return text1;
+            AesManaged aes = new AesManaged();
+            ICryptoTransform encryptor = aes.CreateEncryptor(this.SECRETKEY_AES, this.SECRETIV_AES);
+            byte[] plainBytes = Encoding.UTF8.GetBytes(text.ToCharArray());
+            MemoryStream memoryStream = new MemoryStream();
+            CryptoStream cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write);
+            cryptoStream.Write(plainBytes, 0, plainBytes.Length);
+            cryptoStream.FlushFinalBlock();
+            string cipherText = Convert.ToBase64String(memoryStream.ToArray());
+            memoryStream.Close();
+            cryptoStream.Close();
+            return cipherText;
         }
 
         /// <summary>
@@ -99,18 +98,17 @@ namespace DorsaLix
         /// <returns>the string coded</returns>
         public string CryptDes(string text)
         {
-            DESCryptoServiceProvider provider1 = new DESCryptoServiceProvider();
-            ICryptoTransform transform1 = provider1.CreateEncryptor(this.SECRETKEY_DES, this.SECRETIV_DES);
-            byte[] buffer1 = System.Text.Encoding.UTF8.GetBytes(text);
-            string text1 = string.Empty;
-            MemoryStream stream1 = new MemoryStream();
-            CryptoStream stream2 = new CryptoStream(stream1, transform1, CryptoStreamMode.Write);
-            stream2.Write(buffer1, 0, buffer1.Length);
-            stream2.FlushFinalBlock();
-            text1 = Convert.ToBase64String(stream1.ToArray());
-            stream1.Close();
-            stream2.Close();
-            return text1;
+            DESCryptoServiceProvider des = new DESCryptoServiceProvider();
+            ICryptoTransform encryptor = des.CreateEncryptor(this.SECRETKEY_DES, this.SECRETIV_DES);
+            byte[] plainBytes = Encoding.UTF8.GetBytes(text);
+            MemoryStream memoryStream = new MemoryStream();
+            CryptoStream cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write);
+            cryptoStream.Write(plainBytes, 0, plainBytes.Length);
+            cryptoStream.FlushFinalBlock();
+            string cipherText = Convert.ToBase64String(memoryStream.ToArray());
+            memoryStream.Close();
+            cryptoStream.Close();
+            return cipherText;
         }
 
         /// <summary>
@@ -122,29 +120,29 @@ namespace DorsaLix
         {
             try
             {
-                AesManaged managed1 = new AesManaged();
-                ICryptoTransform transform1 = managed1.CreateDecryptor(this.SECRETKEY_AES, this.SECRETIV_AES);
+                AesManaged aes = new AesManaged();
+                ICryptoTransform decryptor = aes.CreateDecryptor(this.SECRETKEY_AES, this.SECRETIV_AES);
                 if (string.IsNullOrEmpty(text))
                 {
                     return text;
                 }
-                byte[] buffer1 = System.Convert.FromBase64String(text);
-                byte[] buffer2 = new byte[buffer1.Length];
-                MemoryStream stream1 = new MemoryStream(buffer1);
-                CryptoStream stream2 = new CryptoStream(stream1, transform1, CryptoStreamMode.Read);
-                stream2.ReadAtLeast(buffer2, buffer2.Length, false);
-                stream1.Close();
-                stream2.Close();
-                string text1 = System.Text.Encoding.UTF8.GetString(buffer2, 0, buffer2.Length);
-                string text2 = "";
-                foreach (char c1 in text1)
+                byte[] cipherBytes = Convert.FromBase64String(text);
+                byte[] plainBytes = new byte[cipherBytes.Length];
+                MemoryStream memoryStream = new MemoryStream(cipherBytes);
+                CryptoStream cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read);
+                cryptoStream.ReadAtLeast(plainBytes, plainBytes.Length, false);
+                memoryStream.Close();
+                cryptoStream.Close();
+                string decoded = Encoding.UTF8.GetString(plainBytes, 0, plainBytes.Length);
+                string result = "";
+                foreach (char c in decoded)
                 {
-                    if (c1 != 0)
+                    if (c != 0)
                     {
-                        text2 += c1.ToString();
+                        result += c.ToString();
                     }
                 }
-                return text2;
+                return result;
 
             }
             catch (Exception uncodeException)
@@ -163,29 +161,29 @@ namespace DorsaLix
         {
             try
             {
-                DESCryptoServiceProvider provider1 = new DESCryptoServiceProvider();
-                ICryptoTransform transform1 = provider1.CreateDecryptor(this.SECRETKEY_DES, this.SECRETIV_DES);
+                DESCryptoServiceProvider des = new DESCryptoServiceProvider();
+                ICryptoTransform decryptor = des.CreateDecryptor(this.SECRETKEY_DES, this.SECRETIV_DES);
                 if (string.IsNullOrEmpty(text))
                 {
                     return text;
                 }
-                byte[] buffer1 = System.Convert.FromBase64String(text);
-                byte[] buffer2 = new byte[buffer1.Length];
-                MemoryStream stream1 = new MemoryStream(buffer1);
-                CryptoStream stream2 = new CryptoStream(stream1, transform1, CryptoStreamMode.Read);
-                stream2.ReadAtLeast(buffer2, buffer2.Length, false);
-                stream1.Close();
-                stream2.Close();
-                string text1 = System.Text.Encoding.UTF8.GetString(buffer2);
-                string text2 = "";
-                foreach (char c1 in text1)
+                byte[] cipherBytes = Convert.FromBase64String(text);
+                byte[] plainBytes = new byte[cipherBytes.Length];
+                MemoryStream memoryStream = new MemoryStream(cipherBytes);
+                CryptoStream cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read);
+                cryptoStream.ReadAtLeast(plainBytes, plainBytes.Length, false);
+                memoryStream.Close();
+                cryptoStream.Close();
+                string decoded = Encoding.UTF8.GetString(plainBytes);
+                string result = "";
+                foreach (char c in decoded)
                 {
-                    if (c1 != 0)
+                    if (c != 0)
                     {
-                        text2 += c1.ToString();
+                        result += c.ToString();
                     }
                 }
-                return text2;
+                return result;
 
             }
             catch (Exception uncodeException)
