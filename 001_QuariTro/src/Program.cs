@@ -25,7 +25,7 @@ namespace QuariTro
         /// Keys are the directories with at least one queued contact, and they select what gets
         /// reindexed. The value turns true once that directory's scan ends with contacts queued.
         /// </summary>
-        private static ConcurrentDictionary<string, bool> _resetEvent = new ConcurrentDictionary<string, bool>();
+        private static ConcurrentDictionary<string, bool> _directoriesToIndex = new ConcurrentDictionary<string, bool>();
         private static CDbManager _manager;
 
         static void Main(string[] args)
@@ -69,13 +69,13 @@ namespace QuariTro
                     Console.WriteLine();
                     // This counts only directories that queued at least one contact, not every
                     // directory of the domain.
-                    programLog(_resetEvent.Count + " annuaires à traiter");
-                    if (_resetEvent.Count > 0)
+                    programLog(_directoriesToIndex.Count + " annuaires à traiter");
+                    if (_directoriesToIndex.Count > 0)
                     {
                         // All scans have finished here because each scan task is waited on before
                         // the next starts.
                         UnMergeContactsOfDir();
-                        CDbCmd.Indexation(_servername, _resetEvent.Select(u => u.Key).ToArray());
+                        CDbCmd.Indexation(_servername, _directoriesToIndex.Select(u => u.Key).ToArray());
                     }
                 }
             }
@@ -142,7 +142,7 @@ namespace QuariTro
                                     // directories with nothing to unmerge are never reindexed.
                                     if (numArray == 0)
                                     {
-                                        _resetEvent.TryAdd(dirguid, false);
+                                        _directoriesToIndex.TryAdd(dirguid, false);
                                     }
                                     _result.Enqueue(tmp);
                                     numArray++;
@@ -166,7 +166,7 @@ namespace QuariTro
 
                     if (numArray > 0)
                     {
-                        _resetEvent.TryUpdate(dirguid, true, false);
+                        _directoriesToIndex.TryUpdate(dirguid, true, false);
                     }
 
                     programLog("Annuaire " + dirguid + ", contacts à traiter : " + numArray + " / " + totalNum + " contacts listés");
@@ -212,7 +212,7 @@ namespace QuariTro
                         if ((total - numArray) == 100)
                         {
                             total = numArray;
-                            WriteAt((Math.Round(1 - ((double)total / (double)i), 2) * 100) + "%", 0, 0);
+                            WriteAt((Math.Round(1 - ((double)total / i), 2) * 100) + "%", 0, 0);
                         }
                     }
                     catch (Exception exc)
