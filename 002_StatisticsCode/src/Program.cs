@@ -6,7 +6,7 @@ namespace StatisticsCode
 {
     class Program
     {
-        private static int i = 0;
+        private static int lineCount = 0;
         private static int fileCount = 0;
         private static string exts = ".vb,.cs,.html,.aspx,.css,.js,.cshtml,.htm,.config,.xml,.sql,.shtm,.shtml,.ashx";
         // Hidden files are counted; a folder that cannot be read is skipped.
@@ -32,7 +32,7 @@ namespace StatisticsCode
 
             // Counters are shared statics, reset per prompt so each folder's totals start from
             // zero.
-            i = 0;
+            lineCount = 0;
             fileCount = 0;
 
             if (string.IsNullOrWhiteSpace(dirPath))
@@ -51,7 +51,7 @@ namespace StatisticsCode
 
             ReadFile(dir);
 
-            Console.WriteLine("共{0}文件,{1}行代码。", fileCount, i);
+            Console.WriteLine("共{0}文件,{1}行代码。", fileCount, lineCount);
             
         }
 
@@ -80,7 +80,7 @@ namespace StatisticsCode
                         // without a trailing newline still counts, and an empty file adds zero.
                         while (reader.ReadLine() != null)
                         {
-                            i++;
+                            lineCount++;
                         }
                     }
 
